@@ -9,6 +9,7 @@ using Microsoft.Win32.Security;
 using System.Management;
 using System.Data.SqlClient;
 using System.Data;
+using System.Configuration;
 namespace Sueviellance
 {
     [Serializable()]
@@ -274,7 +275,7 @@ namespace Sueviellance
                 string hardwareID = getSystemData();
 
 
-                string connectionstring = "Data Source=203.0.113.10;Initial Catalog=Surviellance;User ID=YOUR_DB_USER;Password=YOUR_DB_PASSWORD";
+                string connectionstring = ConfigurationManager.ConnectionStrings["Register"].ConnectionString;
                 SqlConnection objSqlConnection = new SqlConnection(connectionstring);
                 objSqlConnection.Open();
 
