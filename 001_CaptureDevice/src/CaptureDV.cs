@@ -1218,6 +1218,7 @@ namespace CaptureDevice
 					}
 					#endregion sending values to MS
 				
+					saveCount++;
 					if(saveCount<10)
 					{
 							pad="00000";
@@ -1243,7 +1244,6 @@ namespace CaptureDevice
 					{
 						pad="";
 					}
-							saveCount++;
 					this.axVideoGrabberNET1.CaptureFrameTo(vidgrab_NET.TxFrameCaptureDest.txdDxBitmap, "");
 					
 
@@ -1471,7 +1471,7 @@ namespace CaptureDevice
 			timer1.Enabled=false;
 			string location1=this.LocationName;
 			string WorkingDir = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
-			string imagepath = WorkingDir+ '\\' +location1 + ".jpg";
+			string imagepath = Path.Combine(WorkingDir, location1 + ".jpg");
 			axVideoGrabberNET1.JPEGQuality=50;
 			axVideoGrabberNET1.CaptureFrameTo(vidgrab_NET.TxFrameCaptureDest.txdFile,imagepath);
 		}
@@ -1565,11 +1565,11 @@ namespace CaptureDevice
 							string savePath="";
 							if(pad!="")
 							{
-								savePath=recordDirectory+"\\"+pad+saveCount+".jpg";
+								savePath=Path.Combine(recordDirectory,pad+saveCount+".jpg");
 							}
 							else
 							{
-								savePath=recordDirectory+"\\"+saveCount+".jpg";
+								savePath=Path.Combine(recordDirectory,saveCount+".jpg");
 							}
 							bitmap.Save(savePath,System.Drawing.Imaging.ImageFormat.Jpeg);
 						bitmap.Dispose();

@@ -53,7 +53,7 @@ namespace Sueviellance
             smsduration = (string)info.GetValue("smsduration", typeof(string));
             phoneduration = (string)info.GetValue("phoneduration", typeof(string));
             connectedStatus = (Boolean)info.GetValue("connectedStatus", typeof(Boolean));
-            alarmLevel = (float)info.GetValue("alarmlevel", typeof(float));
+            alarmLevel = (double)info.GetValue("alarmlevel", typeof(double));
         }
 
         public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
