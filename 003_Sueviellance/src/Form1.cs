@@ -123,19 +123,19 @@ namespace Sueviellance
                 string mobiles = "", informative = "", emergency = "", emails = "";
                 foreach (Contact c in pref.ContactList.Values)
                 {
-                    mobiles = addNumber(mobiles, c.CountryCodeMobile1, "", c.Mobile1No);
-                    mobiles = addNumber(mobiles, c.CountryCodeMobile2, "", c.Mobile2No);
+                    mobiles = addItem(mobiles, c.CountryCodeMobile1, "", c.Mobile1No);
+                    mobiles = addItem(mobiles, c.CountryCodeMobile2, "", c.Mobile2No);
                     if (c.ContactNature == Keys.Informative)
                     {
-                        informative = addNumber(informative, c.CountryCodePhone1, c.AreaCodePhone1, c.Phone1No);
-                        informative = addNumber(informative, c.CountryCodePhone2, c.AreaCodePhone2, c.Phone2No);
+                        informative = addItem(informative, c.CountryCodePhone1, c.AreaCodePhone1, c.Phone1No);
+                        informative = addItem(informative, c.CountryCodePhone2, c.AreaCodePhone2, c.Phone2No);
                     }
                     else if (c.ContactNature == Keys.Emergency)
                     {
-                        emergency = addNumber(emergency, c.CountryCodePhone1, c.AreaCodePhone1, c.Phone1No);
-                        emergency = addNumber(emergency, c.CountryCodePhone2, c.AreaCodePhone2, c.Phone2No);
+                        emergency = addItem(emergency, c.CountryCodePhone1, c.AreaCodePhone1, c.Phone1No);
+                        emergency = addItem(emergency, c.CountryCodePhone2, c.AreaCodePhone2, c.Phone2No);
                     }
-                    emails = addNumber(emails, "", "", c.Email);
+                    emails = addItem(emails, "", "", c.Email);
                 }
                 cap.MobileNumbers = mobiles;
                 cap.InformativePhones = informative;
@@ -174,10 +174,10 @@ namespace Sueviellance
         }
 
         /// <summary>
-        /// Adds a number (or address) to a ";" separated list, leaving out commas since CL1 is
+        /// Adds a number or address to a ";" separated list, leaving out commas since CL1 is
         /// comma-separated.
         /// </summary>
-        private static string addNumber(string list, string countryCode, string areaCode, string number)
+        private static string addItem(string list, string countryCode, string areaCode, string number)
         {
             if (number == null || number == "")
                 return list;
