@@ -45,18 +45,10 @@ namespace Sueviellance
         {
             motionServerIP = ConfigurationManager.AppSettings["MotionServerIPAddress"];
             motionServerPort = Int32.Parse(ConfigurationManager.AppSettings["MotionServerPort"]);
-            userSettings = (settings)readData("settings.dat");
-            if (userSettings == null)
-                userSettings = new settings();
-            preferences = (Hashtable)readData("preferences.dat");
-            if (preferences == null)
-                preferences = new Hashtable();
-            locations = (Hashtable)readData("locations.dat");
-            if (locations == null)
-                locations = new Hashtable();
-            ipcameras = (Hashtable)readData("ipcameras.dat");
-            if (ipcameras == null)
-                ipcameras = new Hashtable();
+            userSettings = (settings)readData("settings.dat", new settings());
+            preferences = (Hashtable)readData("preferences.dat", new Hashtable());
+            locations = (Hashtable)readData("locations.dat", new Hashtable());
+            ipcameras = (Hashtable)readData("ipcameras.dat", new Hashtable());
 
             foreach (LocationObject lo in locations.Values)
             {
@@ -71,11 +63,14 @@ namespace Sueviellance
             connectToServer();
         }
 
-        private object readData(string fileName)
+        /// <summary>
+        /// Reads one data file from the program's folder; a missing file gives the empty value.
+        /// </summary>
+        private object readData(string fileName, object empty)
         {
             string path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), fileName);
             if (!File.Exists(path))
-                return null;
+                return empty;
             using (FileStream stream = File.OpenRead(path))
             {
                 return new BinaryFormatter().Deserialize(stream);
@@ -242,8 +237,9 @@ namespace Sueviellance
                 Invoke(new Decoder.broadcastInvoker1(startBroadcast), location, ispeed);
                 return;
             }
-            capture(location).InternetSpeed = ispeed;
-            capture(location).startBroadcast();
+            CaptureDV cap = capture(location);
+            cap.InternetSpeed = ispeed;
+            cap.startBroadcast();
         }
 
         public void setRemoteDVPanel(string location, string status)

@@ -148,10 +148,10 @@ namespace Axvidgrab_NET
         public int FindIndexInListByName(string list, string name, bool isSubString, bool ignoreCase)
         {
             string[] items = list.Split('\n');
+            string wanted = ignoreCase ? ("" + name).ToLower() : name;
             for (int i = 0; i < items.Length; i++)
             {
                 string item = ignoreCase ? items[i].ToLower() : items[i];
-                string wanted = ignoreCase ? ("" + name).ToLower() : name;
                 if (item == wanted || (isSubString && wanted != null && item.Contains(wanted)))
                     return i;
             }
