@@ -80,6 +80,7 @@ namespace Tests
             Hashtable locations = new Hashtable();
             locations["Office"] = location("Office", Keys.DeviceMode, Axvidgrab_NET.AxVideoGrabberNET.DeviceName, Keys.OnStartofApplication, Keys.OnMotion);
             locations["Gate"] = location("Gate", Keys.IPCameraMode, "Gate", Keys.None, Keys.Always);
+            locations["Yard"] = location("Yard", Keys.RemoteMode, "", Keys.None, Keys.OnMotion);
             save("locations.dat", locations);
 
             Form1 form = new Form1();
@@ -108,7 +109,7 @@ namespace Tests
                 Form1 form = openWindow(server);
                 try
                 {
-                    Assert.Equal(2, CaptureDV.ob.Count);
+                    Assert.Equal(3, CaptureDV.ob.Count);
                     CaptureDV office = capture("Office");
                     Assert.True(office.MotionDetectionStatus);
                     Assert.Equal(0, office.ActiveX.VideoDevice);
@@ -188,15 +189,27 @@ namespace Tests
                     Assert.EndsWith("low.prx", office.ActiveX.ASFProfileFromCustomFile);
                     command(server, "SR9^", delegate { return !office.MotionDetectionStatus && !gate.MotionDetectionStatus; });
 
+                    CaptureDV yard = capture("Yard");
                     MemoryStream picture = new MemoryStream();
-                    using (Bitmap b = new Bitmap(64, 48))
-                        b.Save(picture, ImageFormat.Png);
-                    send(server, "SR1,Office^", picture.ToArray());
-                    Assert.True(Helpers.pump(delegate { lock (office.ImageClass) return office.ImageClass.Image.Width == 64; }, 5000));
+                    using (Bitmap b = new Bitmap(160, 120))
+                    {
+                        using (Graphics g = Graphics.FromImage(b))
+                            g.Clear(Color.Red);
+                        b.Save(picture, ImageFormat.Jpeg);
+                    }
+                    send(server, "SR1,Yard^", picture.ToArray());
+                    Assert.True(Helpers.pump(delegate { lock (yard.ImageClass) return yard.ImageClass.Image.Width == 160; }, 5000));
 
                     command(server, "SR15,r2,Office^", delegate { return server.text(0).Contains("CL12,r2,"); });
                     Assert.Contains("*", Helpers.header(server.text(0), server.text(0).IndexOf("CL12,r2,")));
-                    command(server, "SR16,r3,Office,High^", delegate { return server.text(0).Contains("CL10,r3^"); });
+                    command(server, "SR16,r3,Yard,High^", delegate { return server.text(0).Contains("CL10,r3^"); });
+                    byte[] received = server.bytes(0);
+                    int start = server.text(0).IndexOf("CL10,r3^") + 1000;
+                    using (Bitmap frame = new Bitmap(new MemoryStream(received, start, received.Length - start)))
+                    {
+                        Color centre = frame.GetPixel(frame.Width / 2, frame.Height / 2);
+                        Assert.True(centre.R > 200 && centre.G < 60 && centre.B < 60, centre.ToString());
+                    }
 
                     command(server, "SR3,Office,start^", delegate { return server.allText().Contains("CL2,u1,Office^"); });
                     command(server, "SR3,Office,stop^", delegate { return server.allText().Contains("CL4,u1,Office,"); });

@@ -1364,7 +1364,7 @@ namespace CaptureDevice
 				{
 					Bitmap pic=imgholder.Image;
 
-					int bmpHandle = pic.GetHbitmap().ToInt32();
+					long bmpHandle = pic.GetHbitmap().ToInt64();
 					e.bitmapHandle = bmpHandle;
 				}
 				catch(Exception a)

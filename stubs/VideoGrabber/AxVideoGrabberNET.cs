@@ -3,6 +3,8 @@
 // uses: it keeps what it is set to, offers one stand-in device with camera controls, captures
 // blank placeholder frames, sends IP camera commands over HTTP, and has no motion detector:
 // DetectMotion raises OnMotionDetected with the ratios given. It reads no .prx profile files.
+// With VideoSource txvsVideoFromBitmaps a frame capture raises OnVideoFromBitmapsNextFrameNeeded
+// and draws the bitmap whose 64-bit handle (long bitmapHandle) comes back, blank when none does.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -55,7 +57,7 @@ namespace Axvidgrab_NET
 
     public class IVideoGrabberNETEvents_OnVideoFromBitmapsNextFrameNeededEvent
     {
-        public int bitmapHandle;
+        public long bitmapHandle;
     }
 
     public delegate void IVideoGrabberNETEvents_OnMotionDetectedEventHandler(object sender, IVideoGrabberNETEvents_OnMotionDetectedEvent e);
@@ -299,7 +301,8 @@ namespace Axvidgrab_NET
 
         /// <summary>
         /// Completes the capture once the call has returned, on the control's thread, with a blank
-        /// frame: written as a JPEG for txdFile, handed on as a bitmap handle for txdDxBitmap.
+        /// frame, or the next bitmap when the source is bitmaps: written as a JPEG for txdFile,
+        /// handed on as a bitmap handle for txdDxBitmap.
         /// </summary>
         public bool CaptureFrameTo(TxFrameCaptureDest dest, string fileName)
         {
@@ -320,6 +323,17 @@ namespace Axvidgrab_NET
             {
                 try
                 {
+                    if (videoSource == TxVideoSource.txvsVideoFromBitmaps && OnVideoFromBitmapsNextFrameNeeded != null)
+                    {
+                        IVideoGrabberNETEvents_OnVideoFromBitmapsNextFrameNeededEvent next = new IVideoGrabberNETEvents_OnVideoFromBitmapsNextFrameNeededEvent();
+                        OnVideoFromBitmapsNextFrameNeeded(this, next);
+                        if (next.bitmapHandle != 0)
+                        {
+                            using (Bitmap source = Image.FromHbitmap(new IntPtr(next.bitmapHandle)))
+                            using (Graphics g = Graphics.FromImage(frame))
+                                g.DrawImage(source, 0, 0, e.bitmapWidth, e.bitmapHeight);
+                        }
+                    }
                     if (dest == TxFrameCaptureDest.txdFile)
                         frame.Save(fileName, ImageFormat.Jpeg);
                     else
