@@ -174,8 +174,11 @@ namespace Tests
                     Assert.Contains("Office:on:0", status);
                     Assert.Contains("Gate:off:0", status);
 
-                    command(server, "SR7,Gate^", delegate { return gate.MotionDetectionStatus; });
-                    command(server, "SR10,Office^", delegate { return !office.MotionDetectionStatus; });
+                    // two commands in one read
+                    byte[] second = new byte[1000];
+                    Encoding.ASCII.GetBytes("SR10,Office^").CopyTo(second, 0);
+                    send(server, "SR7,Gate^", second);
+                    Assert.True(server.waitFor(delegate { return gate.MotionDetectionStatus && !office.MotionDetectionStatus; }, 5000));
                     command(server, "SR8^", delegate { return office.MotionDetectionStatus && gate.MotionDetectionStatus; });
                     command(server, "SR4,Office,zoomplus^", delegate { return office.ActiveX.CameraControlValue(TxCameraControl.txccZoom) == 110; });
                     command(server, "SR4,Office,pantiltdown^", delegate { return office.ActiveX.CameraControlValue(TxCameraControl.txccTilt) == -10; });
@@ -197,7 +200,13 @@ namespace Tests
                             g.Clear(Color.Red);
                         b.Save(picture, ImageFormat.Jpeg);
                     }
-                    send(server, "SR1,Yard^", picture.ToArray());
+                    // the picture in two reads
+                    byte[] jpeg = picture.ToArray();
+                    byte[] half = new byte[jpeg.Length / 2];
+                    Array.Copy(jpeg, half, half.Length);
+                    send(server, "SR1,Yard^", half);
+                    Helpers.pump(delegate { return false; }, 500);
+                    ((TcpClient)server.clients[0]).Client.Send(jpeg, half.Length, jpeg.Length - half.Length, SocketFlags.None);
                     Assert.True(Helpers.pump(delegate { lock (yard.ImageClass) return yard.ImageClass.Image.Width == 160; }, 5000));
 
                     command(server, "SR15,r2,Office^", delegate { return server.text(0).Contains("CL12,r2,"); });
@@ -207,8 +216,8 @@ namespace Tests
                     int start = server.text(0).IndexOf("CL10,r3^") + 1000;
                     using (Bitmap frame = new Bitmap(new MemoryStream(received, start, received.Length - start)))
                     {
-                        Color centre = frame.GetPixel(frame.Width / 2, frame.Height / 2);
-                        Assert.True(centre.R > 200 && centre.G < 60 && centre.B < 60, centre.ToString());
+                        Color bottom = frame.GetPixel(frame.Width / 2, frame.Height - 10);
+                        Assert.True(bottom.R > 200 && bottom.G < 60 && bottom.B < 60, bottom.ToString());
                     }
 
                     command(server, "SR3,Office,start^", delegate { return server.allText().Contains("CL2,u1,Office^"); });

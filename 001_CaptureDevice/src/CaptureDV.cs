@@ -110,7 +110,7 @@ namespace CaptureDevice
 		private string locationType;
 		private string loginid;
 		private string password;
-		private Hashtable gRatioTable;
+		private SortedList gRatioTable;
 		private DateTime previousGRationTime;
 		
 		private int capHeight;
@@ -245,7 +245,7 @@ namespace CaptureDevice
 
 			imgholder=new ImageHolder();
 			this.axVideoGrabberNET1.LogoDisplayed = false;
-			gRatioTable=new Hashtable();
+			gRatioTable=new SortedList(System.Collections.Generic.Comparer<DateTime>.Create(delegate(DateTime a,DateTime b) { return b.CompareTo(a); }));
 			capHeight=240;
 			capWidth=320;
 
@@ -1273,7 +1273,7 @@ namespace CaptureDevice
 			}
 			if(btMotion!=null)
 			{
-				byte[] data = new Byte[1000];
+				byte[] data = new Byte[Math.Max(1000,btMotion.Length)];
 				Array.Copy(btMotion,0,data,0,btMotion.Length);
 				client.Client.Send(data);		
 			}
@@ -1558,9 +1558,16 @@ namespace CaptureDevice
 
 						string motionLocation=this.LocationName+"-"+DateTime.Now;
 						SolidBrush yellowGreenBrush = new SolidBrush(Color.YellowGreen);
-						g.DrawString(motionLocation, new Font("Arial", 10, FontStyle.Bold), yellowGreenBrush, 0, 0);
+						Font font = new Font("Arial", 10, FontStyle.Bold);
+						g.DrawString(motionLocation, font, yellowGreenBrush, 0, 0);
                         
-						g.DrawImage(System.Drawing.Image.FromHbitmap((IntPtr)e.frameBitmapHandle),new Rectangle(0,25,bitmap.Width,bitmap.Height),new Rectangle(0,0,e.bitmapWidth,e.bitmapHeight),GraphicsUnit.Pixel);
+						Bitmap frame = System.Drawing.Image.FromHbitmap((IntPtr)e.frameBitmapHandle);
+						g.DrawImage(frame,new Rectangle(0,25,e.bitmapWidth,e.bitmapHeight),new Rectangle(0,0,e.bitmapWidth,e.bitmapHeight),GraphicsUnit.Pixel);
+						frame.Dispose();
+						font.Dispose();
+						yellowGreenBrush.Dispose();
+						brush.Dispose();
+						g.Dispose();
 
 							string savePath="";
 							if(pad!="")
@@ -3018,6 +3025,11 @@ namespace CaptureDevice
 			imageSpeed=ispeed;
 			transmitImage=true;
             
+            if (mobileTimer != null)
+            {
+                mobileTimer.Dispose();
+            }
+            mobileImageCounter = 0;
             mobileTimer = new System.Threading.Timer(new System.Threading.TimerCallback(capImage),null,0,300);
 		}
 
@@ -3025,6 +3037,11 @@ namespace CaptureDevice
         {
             try
             {
+                if (this.InvokeRequired)
+                {
+                    this.BeginInvoke(new System.Threading.TimerCallback(capImage), info);
+                    return;
+                }
                 mobileImageCounter++;
                 if (mobileImageCounter <= 27)
                 {

@@ -32,6 +32,7 @@ namespace Sueviellance
         {
             try
             {
+                byte[] pending = new byte[0];
                 while (clientConnection.Connected)
                 {
                     try
@@ -42,12 +43,31 @@ namespace Sueviellance
                         {
 
 
-                            // get and relocate received data 
-                            byte[] itemComing = new byte[retValue];
-                            Array.Copy(buffer, itemComing, retValue);
+                            // get and relocate received data after what is left of the last reads,
+                            // and hand on each whole message: a 1000-byte header, and after SR1's
+                            // header the picture up to its end
+                            byte[] received = new byte[pending.Length + retValue];
+                            Array.Copy(pending, received, pending.Length);
+                            Array.Copy(buffer, 0, received, pending.Length, retValue);
+                            int start = 0;
+                            while (received.Length - start >= 1000)
+                            {
+                                int end = start + 1000;
+                                if (Encoding.ASCII.GetString(received, start, 4) == "SR1,")
+                                {
+                                    end = jpegEnd(received, end);
+                                    if (end < 0)
+                                        break;
+                                }
+                                byte[] itemComing = new byte[end - start];
+                                Array.Copy(received, start, itemComing, 0, itemComing.Length);
 
-                            groupInvoker ginv = new groupInvoker(this.Analyse);
-                            ginv.Invoke(itemComing, clientConnection);
+                                groupInvoker ginv = new groupInvoker(this.Analyse);
+                                ginv.Invoke(itemComing, clientConnection);
+                                start = end;
+                            }
+                            pending = new byte[received.Length - start];
+                            Array.Copy(received, start, pending, 0, pending.Length);
                         }
                         else
                         {
@@ -61,6 +81,31 @@ namespace Sueviellance
             }
             catch (Exception e) { }
             this.closeClient();
+        }
+
+        /// <summary>
+        /// Where the JPEG picture that begins at start ends, after its FF D9 marker, found by
+        /// stepping over its segments; -1 until all of it has come. Other data is taken whole.
+        /// </summary>
+        private int jpegEnd(byte[] b, int start)
+        {
+            if (b.Length < start + 2)
+                return -1;
+            if (b[start] != 0xFF || b[start + 1] != 0xD8)
+                return b.Length;
+            int i = start + 2;
+            while (i + 1 < b.Length)
+            {
+                if (b[i] != 0xFF || b[i + 1] == 0x00 || b[i + 1] == 0xFF || (b[i + 1] >= 0xD0 && b[i + 1] <= 0xD7))
+                    i++;    // scan data, a stuffed byte, fill or a restart marker
+                else if (b[i + 1] == 0xD9)
+                    return i + 2;
+                else if (i + 3 < b.Length)
+                    i = i + 2 + (b[i + 2] << 8 | b[i + 3]);
+                else
+                    return -1;
+            }
+            return -1;
         }
         private void Analyse(byte[] b, TcpClient client)
         {
@@ -83,7 +128,10 @@ namespace Sueviellance
                             byte[] otherB = new byte[(b.Length - 1000)];
                             Array.Copy(b, 1000, otherB, 0, otherB.Length);
                             System.IO.MemoryStream ms = new System.IO.MemoryStream(otherB);
-                            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(System.Drawing.Bitmap.FromStream(ms));
+                            System.Drawing.Image picture = System.Drawing.Bitmap.FromStream(ms);
+                            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(picture);
+                            picture.Dispose();
+                            ms.Dispose();
                             Form1 f1 = (Form1)Form1.generalData["mForm"];
                             imageInvoker iinv = new imageInvoker(f1.setRemoteCameraImages);
                             iinv.Invoke(ipAddress,bmp);
@@ -219,9 +267,9 @@ namespace Sueviellance
             try
             {
                 this.clientConnection.Client.Disconnect(false);
-                this.clientConnection.Close();
             }
             catch (Exception e) { }
+            this.clientConnection.Close();
         }
     }
 }

@@ -199,6 +199,7 @@ namespace Sueviellance
                     rk.DeleteValue("WatchnCatch", false);
                     
                 }                
+                rk.Close();
             }
             catch (Exception e)
             {
@@ -394,6 +395,11 @@ namespace Sueviellance
             catch
             {
                 return false;
+            }
+            finally
+            {
+                // Close the opened key
+                Win32.RegCloseKey(hKey);
             }
 
         }
