@@ -111,7 +111,7 @@ namespace CaptureDevice
 		private string loginid;
 		private string password;
 		private SortedList gRatioTable;
-		private DateTime previousGRationTime;
+		private DateTime previousGRatioTime;
 		
 		private int capHeight;
 		private int capWidth;
@@ -325,8 +325,7 @@ namespace CaptureDevice
 			}
 			set
 			{
-                string x = value;
-                if (x.Equals("Device") || x.Equals("IPCamera") || x.Equals("Remote"))
+                if (value.Equals("Device") || value.Equals("IPCamera") || value.Equals("Remote"))
                 {
                     modeofCapture = value;
                 }
@@ -365,8 +364,7 @@ namespace CaptureDevice
 			{
 				try
 				{
-					string x=value;
-					short a=Int16.Parse(x);
+					Int16.Parse(value);
 					ipcamerano=value;		
 				}
 				catch(Exception e)
@@ -734,8 +732,7 @@ namespace CaptureDevice
 				startTimeSR=value;
                 try
                 {
-                    string time = startTimeSR;
-                    string[] tokens = time.Split('.');
+                    string[] tokens = startTimeSR.Split('.');
                     tsstart = new TimeSpan(Int32.Parse(tokens[0]), Int32.Parse(tokens[1]), 00);
                     dtStartTime = DateTime.Now.Date.Add(tsstart);
                 }
@@ -757,8 +754,7 @@ namespace CaptureDevice
 				stopTimeSR=value;
                 try
                 {
-                    string time = stopTimeSR;
-                    string[] tokens = time.Split('.');
+                    string[] tokens = stopTimeSR.Split('.');
                     tsstop = new TimeSpan(Int32.Parse(tokens[0]), Int32.Parse(tokens[1]), 00);
                     dtStopTime = DateTime.Now.Date.Add(tsstop);
                     if (dtStopTime < dtStartTime)
@@ -1159,8 +1155,7 @@ namespace CaptureDevice
                 bool surveillanceTime = false;
                 if (System.Threading.Monitor.TryEnter(pt))
 				{	
-					DateTime x=pt.PanTime;
-					if(x.AddMinutes(2)<DateTime.Now)
+					if(pt.PanTime.AddMinutes(2)<DateTime.Now)
 					{
 						if(StartMode=="At specified time")
 						{
@@ -1401,7 +1396,6 @@ namespace CaptureDevice
 
 		public void startRemoteCameraControl()
 		{
-			string WorkingDir = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
 			try
 			{
 				if(modeofCapture=="Device")
@@ -1469,9 +1463,8 @@ namespace CaptureDevice
 		private void timer1_Tick(object sender, System.EventArgs e)
 		{
 			timer1.Enabled=false;
-			string location1=this.LocationName;
 			string WorkingDir = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
-			string imagepath = Path.Combine(WorkingDir, location1 + ".jpg");
+			string imagepath = Path.Combine(WorkingDir, this.LocationName + ".jpg");
 			axVideoGrabberNET1.JPEGQuality=50;
 			axVideoGrabberNET1.CaptureFrameTo(vidgrab_NET.TxFrameCaptureDest.txdFile,imagepath);
 		}
@@ -1585,7 +1578,6 @@ namespace CaptureDevice
 				}
 				catch(Exception exc)
 				{
-					string s=exc.Message;
 					motionframe=false;
 				}
 
@@ -1634,8 +1626,7 @@ namespace CaptureDevice
 		{
 			if(broadcast==true)
 			{
-				DateTime x=bcastTime.Add(new TimeSpan(0,30,0));;
-				if(DateTime.Now>x)
+				if(DateTime.Now>bcastTime.Add(new TimeSpan(0,30,0)))
 				{
 					stopBroadcast();
 					broadcast=false;
@@ -2772,7 +2763,6 @@ namespace CaptureDevice
 
 		public void setTextDisplay()
 		{
-			Font font = new Font("Arial", 10, FontStyle.Bold); 
 		
 			this.axVideoGrabberNET1.TextOverlay_Transparent=false;
 			this.axVideoGrabberNET1.TextOverlay_Font=12;
@@ -2787,8 +2777,7 @@ namespace CaptureDevice
 
 		public int getUniqueID()
 		{
-			int uniqueid=this.axVideoGrabberNET1.UniqueID;
-			return uniqueid;
+			return this.axVideoGrabberNET1.UniqueID;
 
 		}
 		public Axvidgrab_NET.AxVideoGrabberNET ActiveX
@@ -2829,36 +2818,34 @@ namespace CaptureDevice
 		public void setGlobalMotionRatio(double ratio)
 		{
 			DateTime currtime=DateTime.Now;
-			if (currtime >= previousGRationTime.AddSeconds(29))
+			if (currtime >= previousGRatioTime.AddSeconds(29))
 			{
-				double x;
+				double truncatedRatio;
 				if(System.Threading.Monitor.TryEnter(gRatioTable))
 				{
 					try
 					{
-						string n = ratio.ToString();
-						string[] arr=n.Split('.');
-						string risqnbr = "";
+						string[] arr=ratio.ToString().Split('.');
+						string decimals = "";
 						if(arr.Length==2)
 						{
 							if(arr[1].Length>3)
 							{
-								risqnbr=arr[1].Substring(0,3);
+								decimals=arr[1].Substring(0,3);
 							}
 							else
 							{
-								risqnbr=arr[1];
+								decimals=arr[1];
 							}
-							string y=arr[0]+"."+risqnbr;
-							x=double.Parse(y);
+							truncatedRatio=double.Parse(arr[0]+"."+decimals);
 						}
 						else
 						{
-							x=ratio;
+							truncatedRatio=ratio;
 						}
 						
-						gRatioTable.Add(currtime,x);
-                        previousGRationTime = currtime;
+						gRatioTable.Add(currtime,truncatedRatio);
+                        previousGRatioTime = currtime;
 					}
                     catch (Exception e)
                     { 
@@ -2874,9 +2861,9 @@ namespace CaptureDevice
             {
                 lock (gRatioTable)
                 {
-                    if (previousGRationTime.AddMinutes(2) > DateTime.Now)
+                    if (previousGRatioTime.AddMinutes(2) > DateTime.Now)
                     {
-                        return (double)gRatioTable[previousGRationTime];
+                        return (double)gRatioTable[previousGRatioTime];
                     }
                     else
                     {
@@ -2896,7 +2883,7 @@ namespace CaptureDevice
 			string date="";
 			string historyContent="";
 
-			DateTime tempTime=previousGRationTime.Date;
+			DateTime tempTime=previousGRatioTime.Date;
             
             lock(gRatioTable)
             {
@@ -2936,7 +2923,7 @@ namespace CaptureDevice
 			string date="";
 			string historyContent="";
 			
-			DateTime tempTime=previousGRationTime.Date;
+			DateTime tempTime=previousGRatioTime.Date;
 			
 			lock(gRatioTable)
 			{
