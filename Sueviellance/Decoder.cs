@@ -113,76 +113,64 @@ namespace Sueviellance
             {
                 int length = b.Length;
                 if (length > 1000) length = 1000;
-                byte[] new_b = new byte[1000];
-                Array.Copy(b, 0, new_b, 0, length);
-                string stringData = Encoding.ASCII.GetString(new_b);
-                string[] broadcastList = stringData.Split('^');
-                string[] command = broadcastList[0].Split(',');
+                byte[] header = new byte[1000];
+                Array.Copy(b, 0, header, 0, length);
+                string stringData = Encoding.ASCII.GetString(header);
+                string[] messages = stringData.Split('^');
+                string[] command = messages[0].Split(',');
                 switch (command[0])
                 {
                     case "SR1":
                         try
                         {
-                            string ipAddress = command[1];
-
-                            byte[] otherB = new byte[(b.Length - 1000)];
-                            Array.Copy(b, 1000, otherB, 0, otherB.Length);
-                            System.IO.MemoryStream ms = new System.IO.MemoryStream(otherB);
+                            byte[] imageData = new byte[b.Length - 1000];
+                            Array.Copy(b, 1000, imageData, 0, imageData.Length);
+                            System.IO.MemoryStream ms = new System.IO.MemoryStream(imageData);
                             System.Drawing.Image picture = System.Drawing.Bitmap.FromStream(ms);
                             System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(picture);
                             picture.Dispose();
                             ms.Dispose();
                             Form1 f1 = (Form1)Form1.generalData["mForm"];
                             imageInvoker iinv = new imageInvoker(f1.setRemoteCameraImages);
-                            iinv.Invoke(ipAddress,bmp);
+                            iinv.Invoke(command[1], bmp);
                         }
                         catch (Exception e) { }
                         break;
                     case "SR2":
                         //broadcast
-                        string locationip = command[1];
-                        string baseip = command[2];
                         Form1 f11 = (Form1)Form1.generalData["mForm"];
                         broadcastInvoker1 brinv = new broadcastInvoker1(f11.startBroadcast);
-                        brinv.Invoke(locationip,baseip);
+                        brinv.Invoke(command[1],command[2]);
                         break;
                     case "SR3":
                         //remote camera start and stop
-                        string ip3 = command[1];
-                        string status = command[2];
                         Form1 f2 = (Form1)Form1.generalData["mForm"];
                         dvInvoker dv = new dvInvoker(f2.setRemoteDVPanel);
-                        dv.Invoke(ip3, status);
+                        dv.Invoke(command[1], command[2]);
                         break;
                     case "SR4":
                         //pan camera feature
-                        string ip5 = command[1];
-                        string panActiveadorDesactive = command[2];
                         Form1 f4 = (Form1)Form1.generalData["mForm"];
                         dvInvoker dv1 = new dvInvoker(f4.setPanCommands);
-                        dv1.Invoke(ip5, panActiveadorDesactive);
+                        dv1.Invoke(command[1], command[2]);
                         break;
                     case "SR5":
                         //digital pan camera feature
-                        string ip4 = command[1];
-                        string digitalactive= command[2];
                         Form1 f3 = (Form1)Form1.generalData["mForm"];
                         dvInvoker dv3 = new dvInvoker(f3.setDigitalCommands);
-                        dv3.Invoke(ip4, digitalactive);
+                        dv3.Invoke(command[1], command[2]);
                         break;
                     case "SR6":
                         //Status of Location or Base
-                        string ip = command[1];
                         Form1 f41 = (Form1)Form1.generalData["mForm"];
                         statusInvker sinv = new statusInvker(f41.StatusofLocationFromWeb);
-                        sinv.Invoke(client, ip);
+                        sinv.Invoke(client, command[1]);
                         break;
                     case "SR7":
                         //start CameraSurveillance
-                        string ip1 = command[1];
                         Form1 f5 = (Form1)Form1.generalData["mForm"];
                         broadcastInvoker binv = new broadcastInvoker(f5.startSurveillanceFromWeb);
-                        binv.Invoke(ip1);
+                        binv.Invoke(command[1]);
 
                         break;
                     case "SR8":
@@ -199,57 +187,45 @@ namespace Sueviellance
                         break;
                     case "SR10":
                         //stop camera Surveillance
-                        string ip2 = command[1];
                         Form1 f7 = (Form1)Form1.generalData["mForm"];
                         broadcastInvoker binv1 = new broadcastInvoker(f7.stopSurveillanceFromWeb);
-                        binv1.Invoke(ip2);
+                        binv1.Invoke(command[1]);
                         break;
                     case "SR11":
                         //start Record from Web
-                        string ip6 = command[1];
                         Form1 f8 = (Form1)Form1.generalData["mForm"];
                         broadcastInvoker binv2 = new broadcastInvoker(f8.startRecordingfromWeb);
-                        binv2.Invoke(ip6);
+                        binv2.Invoke(command[1]);
                         break;
                     case "SR12":
                         //stop Record from Web
-                        string ip7 = command[1];
                         Form1 f9 = (Form1)Form1.generalData["mForm"];
                         broadcastInvoker binv3 = new broadcastInvoker(f9.stopRecordingfromWeb);
-                        binv3.Invoke(ip7);
+                        binv3.Invoke(command[1]);
                         break;
                     case "SR13":
                         // Set Cell Sensitivity from Web
-                        string ip8 = command[1];
-                        string value = command[2];
                         Form1 f10 = (Form1)Form1.generalData["mForm"];
                         dvInvoker dv10 = new dvInvoker(f10.setCellSensitivityfromWeb);
-                        dv10.Invoke(ip8, value);
+                        dv10.Invoke(command[1], command[2]);
                         break;
                     case "SR14":
                         //Set Global Sensitivity from Web
-                        string ip9 = command[1];
-                        string value1 = command[2];
                         Form1 f12 = (Form1)Form1.generalData["mForm"];
                         dvInvoker dv11 = new dvInvoker(f12.setGlobalSensitivityfromWeb);
-                        dv11.Invoke(ip9, value1);
+                        dv11.Invoke(command[1], command[2]);
                         break;
                     case "SR15":
                         //Motion history of locations 
-                        string ip10 = command[1];
-                        string value2 = command[2];
                         Form1 f13 = (Form1)Form1.generalData["mForm"];
                         motinHistory motion1 = new motinHistory(f13.MotionHistory);
-                        motion1.Invoke(client,ip10, value2);
+                        motion1.Invoke(client,command[1], command[2]);
                         break;
                     case "SR16":
                         //Get Location image 
-                        string ip12 = command[1];
-                        string value3 = command[2];
-                        string speed = command[3];
                         Form1 f14 = (Form1)Form1.generalData["mForm"];
                         motinHistory1 motion2 = new motinHistory1(f14.GetLocationImage);
-                        motion2.Invoke(client, ip12, value3,speed);
+                        motion2.Invoke(client, command[1], command[2],command[3]);
                         break;
                     default:
                         break;
