@@ -410,10 +410,9 @@ namespace Sueviellance
 			// 1 means ip parsed as a numeric address and the port is written into the address; 2
 			// means any other host name, and the port is left out.
 			int ipgood = 1;
-			IPAddress ipadd;
 			try
 			{		
-				ipadd = IPAddress.Parse(ip);
+				IPAddress.Parse(ip);
 				}
 			catch (Exception)
 			{
@@ -460,10 +459,9 @@ namespace Sueviellance
 		private void setPanURLs()
 		{
 			int ipgood = 1;
-			IPAddress ipadd;
 			try
 			{
-				ipadd = IPAddress.Parse(panip);
+				IPAddress.Parse(panip);
 			}
 			catch (Exception)
 			{

@@ -72,10 +72,9 @@ namespace Sueviellance
             }
             set
             {
-                bool tmpAutorun = value;
-                if (tmpAutorun != autorun)
+                if (value != autorun)
                 {
-                    autorun = tmpAutorun;
+                    autorun = value;
                     if (autorun)
                     {
                         autoLogin = true;
@@ -183,7 +182,7 @@ namespace Sueviellance
                 RegistryKey rk;
                 string user= System.Environment.GetEnvironmentVariable("USERNAME");
                 string keyname = @"Software\Microsoft\Windows\CurrentVersion\Run";
-                bool a = TestRegistryKeyPermissions(keyname, user);
+                TestRegistryKeyPermissions(keyname, user);
                 SetRegistryKeyPermissions(keyname, user);
 
                 rk = Registry.CurrentUser;
