@@ -209,7 +209,7 @@ namespace Sueviellance
         public bool isCurrentVersion()
         {
             DBAccess objDbAccess = new DBAccess();
-            int currentVersion=  objDbAccess.getCurrentVersion("soft");
+            int currentVersion=  objDbAccess.getCurrentVersion(Keys.SoftwareID);
             if (currentVersion <= version)
                 return true;
             return false;
